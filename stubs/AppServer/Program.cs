@@ -9,8 +9,7 @@ namespace AppServer
     {
         static void Main(string[] args)
         {
-            AppServerService.Start(args[0]);
-            Console.WriteLine("Listening on net.tcp://localhost:" + args[0] + "/IKNmMcmacWCF");
+            Console.WriteLine("Listening on " + AppServerService.Start(args[0]).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
     }
