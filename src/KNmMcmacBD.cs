@@ -308,7 +308,9 @@ namespace KNmMcmacBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces the channel without closing the one it held before.
+            // The channel held before is aborted, as it may have dropped and Close could throw.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KNmMcmacBD.ServiceReference.IKNmMcmacWCF>(valueA, valueB).Channel;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
@@ -134,10 +135,12 @@ namespace KNmMcmacBD.Tests
             Login("ana");
             Write("RECONEXION", "guardado");
             int logins = AppServerService.Logins;
+            var dropped = (ICommunicationObject)typeof(KNmMcmac).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
 
             RestartServer();
             Assert.Equal("guardado", Read("RECONEXION"));
             Assert.Equal(logins + 1, AppServerService.Logins);
+            Assert.Equal(CommunicationState.Closed, dropped.State);
 
             RestartServer();
             object data;
