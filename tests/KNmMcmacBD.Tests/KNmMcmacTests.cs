@@ -135,7 +135,7 @@ namespace KNmMcmacBD.Tests
             Login("ana");
             Write("RECONEXION", "guardado");
             int logins = AppServerService.Logins;
-            var dropped = (ICommunicationObject)typeof(KNmMcmac).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            ICommunicationObject dropped = (ICommunicationObject)typeof(KNmMcmac).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
 
             RestartServer();
             Assert.Equal("guardado", Read("RECONEXION"));
