@@ -9,7 +9,7 @@ namespace KNmMcmacBD
     [Guid("8C1D5ADA-A9DF-4E30-9FFE-F98DC501910C")]
     public interface IServiceGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -47,8 +47,8 @@ namespace KNmMcmacBD
         /// Last endpoint arguments given to Set_Appserver, reused by InicializaServer to build a
         /// new channel.
         /// </summary>
-        private String g_valueA;
-        private String g_valueB;
+        private String g_host;
+        private String g_port;
         /// <summary>
         /// Text passed to the client when a call fails because of a communication failure or
         /// timeout and no reconnect is attempted.
@@ -304,14 +304,14 @@ namespace KNmMcmacBD
         }
 
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The channel held before is aborted, as it may have dropped and Close could throw.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmMcmacBD.ServiceReference.IKNmMcmacWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmMcmacBD.ServiceReference.IKNmMcmacWCF>(host, port).Channel;
         }
 
         public int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError)
@@ -571,7 +571,7 @@ namespace KNmMcmacBD
         private void InicializaServer()
         {
 
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin turns a CommunicationException or TimeoutException into a return of 0
             // with the text in g_Txterror, so those failures do not stop InicializaServer; the
             // retry that follows then runs on the new channel and throws if it is still
