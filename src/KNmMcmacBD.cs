@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KactusDiscovery;
-using System.IO.Compression;
 namespace KNmMcmacBD
 {
     [ComVisible(true)]
@@ -35,7 +34,7 @@ namespace KNmMcmacBD
         /// called before Set_Appserver gets a NullReferenceException, which is wrapped in a
         /// COMException.
         /// </summary>
-        private KNmMcmacBD.ServiceReference.IKNmMcmacWCF com;   //Apunta al Cliente
+        private ServiceReference.IKNmMcmacWCF com;   //Apunta al Cliente
         /// <summary>
         /// Last login input and output, kept so InicializaServer can log in again with the same
         /// data after a reconnect.
@@ -95,7 +94,7 @@ namespace KNmMcmacBD
                     return tmp_pDataOUT;
                 }
             }
-            catch (System.TimeoutException)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 tmp_pDataOUT = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -152,7 +151,7 @@ namespace KNmMcmacBD
                 Params = "";
                 return tmp_pDataOUT;
             }
-            catch (System.TimeoutException)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object tmp_pDataOUT = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref a_Params, ref OwnerData);
@@ -311,7 +310,7 @@ namespace KNmMcmacBD
             // The channel held before is aborted, as it may have dropped and Close could throw.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmMcmacBD.ServiceReference.IKNmMcmacWCF>(host, port).Channel;
+            com = new ServiceWrapper<ServiceReference.IKNmMcmacWCF>(host, port).Channel;
         }
 
         public int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError)
@@ -546,7 +545,7 @@ namespace KNmMcmacBD
                 pDataOUT = tmp_pDataOUT;
                 return t;
             }
-            catch (System.TimeoutException)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 Object[] tmp_pDataIN = ((Object[])(pDataIN));
