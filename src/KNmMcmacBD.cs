@@ -320,9 +320,8 @@ namespace KNmMcmacBD
                 // Saved before the call so InicializaServer can replay the same login after a
                 // reconnect. It is stored even when this login then fails.
                 g_data_in = p_data_in; //Copia en caso de volver a reconectar al servidor
-                Object[] tmp_pDataIN = (Object[])p_data_in;
                 Object[] tmp_pDataOUT;
-                int t = com.ProgramLogin(tmp_pDataIN, out tmp_pDataOUT, out p_txtError);
+                int t = com.ProgramLogin((Object[])p_data_in, out tmp_pDataOUT, out p_txtError);
                 p_data_out = tmp_pDataOUT;
                 return t;
             }
@@ -364,7 +363,7 @@ namespace KNmMcmacBD
             }
             else
             {
-                tmp_pDataIN = ((Object[])(pDataIN));
+                tmp_pDataIN = (Object[])pDataIN;
             }
             try
             {
@@ -397,8 +396,7 @@ namespace KNmMcmacBD
         {
             try
             {
-                DateTime tmp_pDataOUT = com.BuscarFechaServidor();
-                return tmp_pDataOUT;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException e)
             {
@@ -446,9 +444,8 @@ namespace KNmMcmacBD
         {
             try
             {
-                Object[] tmp_pArrPrograma = ((Object[])(pArrPrograma));
                 Object[] tmp_pDataOUT;
-                com.BuscarPathProgramaArreglo(tmp_pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out tmp_pDataOUT);
+                com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out tmp_pDataOUT);
                 pDataOUT = tmp_pDataOUT;
             }
             catch (FaultException e)
@@ -473,9 +470,7 @@ namespace KNmMcmacBD
         {
             try
             {
-                Object[] tmp_pDataIN = ((Object[])(pDataIN));
-                int t = com.GenerarRMT(tmp_pDataIN);
-                return t;
+                return com.GenerarRMT((Object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -499,8 +494,7 @@ namespace KNmMcmacBD
         {
             try
             {
-                Object[] tmp_pDataIN = ((Object[])(pDataIN));
-                com.AsignaEmpresa(tmp_pDataIN);
+                com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (FaultException e)
             {
@@ -524,9 +518,8 @@ namespace KNmMcmacBD
         {
             try
             {
-                Object[] tmp_pDataIN = ((Object[])(pDataIN));
                 Object[] tmp_pDataOUT;
-                int t = com.EjecutarSQL(tmp_pDataIN, out tmp_pDataOUT, out pStError);
+                int t = com.EjecutarSQL((Object[])pDataIN, out tmp_pDataOUT, out pStError);
                 pDataOUT = tmp_pDataOUT;
                 return t;
             }
@@ -537,20 +530,16 @@ namespace KNmMcmacBD
             catch (CommunicationException)  //en caso que se aborte
             {
                 InicializaServer();
-                // The input is cast again because the variables declared inside the try block are
-                // not visible in this catch block.
-                Object[] tmp_pDataIN = ((Object[])(pDataIN));
                 Object[] tmp_pDataOUT;
-                int t = com.EjecutarSQL(tmp_pDataIN, out tmp_pDataOUT, out pStError);
+                int t = com.EjecutarSQL((Object[])pDataIN, out tmp_pDataOUT, out pStError);
                 pDataOUT = tmp_pDataOUT;
                 return t;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                Object[] tmp_pDataIN = ((Object[])(pDataIN));
                 Object[] tmp_pDataOUT;
-                int t = com.EjecutarSQL(tmp_pDataIN, out tmp_pDataOUT, out pStError);
+                int t = com.EjecutarSQL((Object[])pDataIN, out tmp_pDataOUT, out pStError);
                 pDataOUT = tmp_pDataOUT;
                 return t;
             }
